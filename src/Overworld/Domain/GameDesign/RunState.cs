@@ -1,0 +1,7 @@
+namespace UntamedTactics.Overworld.Domain.GameDesign;
+
+public enum RunState
+{
+    PreRun = 0,
+    PostRun = 1
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class GameSettings
+{
+    public Settings Settings;
+    public string Version;
+}

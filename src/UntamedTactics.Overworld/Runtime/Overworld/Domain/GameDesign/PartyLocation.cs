@@ -1,0 +1,8 @@
+namespace UntamedTactics.Overworld.Domain.GameDesign;
+
+public enum PartyLocation
+{
+    Camp,
+    Map,
+    Battle
+}
