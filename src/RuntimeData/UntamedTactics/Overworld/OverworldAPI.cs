@@ -1139,7 +1139,7 @@ namespace UntamedTactics.Overworld.Domain {
                     }
                 }
 
-                v.RefreshStock(LootController, itemCount, runeCount, gemCount, tomeCount);
+                v.RefreshStock(LootController, gemCount, runeCount, itemCount, tomeCount);
             });
         }
 

@@ -1,4 +1,3 @@
-using Nest.Core.Domain.Bootstrapper;
 using Nest.Core.Util;
 using System.Collections.Generic;
 using UntamedTactics.Overworld.Domain.GameDesign.Battle;

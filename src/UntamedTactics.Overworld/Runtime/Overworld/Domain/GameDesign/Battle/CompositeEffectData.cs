@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Nest.Core.Domain.Data;
 using Nest.Core.Util;
-using UntamedTactics.Overworld.Util;
 
 namespace UntamedTactics.Overworld.Domain.GameDesign.Battle;
 

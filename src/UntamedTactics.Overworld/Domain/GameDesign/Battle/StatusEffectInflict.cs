@@ -1,0 +1,8 @@
+using System;
+
+namespace UntamedTactics.Overworld.Domain.GameDesign.Battle;
+
+[Serializable]
+public class StatusEffectInflict
+{
+}

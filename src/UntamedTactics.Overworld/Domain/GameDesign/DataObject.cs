@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Nest.Core.Domain.Data;
+using Newtonsoft.Json.Linq;
+
+namespace UntamedTactics.Overworld.Domain.GameDesign;
+
+[Serializable]
+public class DataObject
+{
+    public int Id;
+    public string Name;
+    public string DisplayName;
+    public Dictionary<string, DataAttribute> Attributes = new();
+
+    public virtual DataObject Clone => (DataObject)MemberwiseClone();
+
+    public T ValueOf<T>(string name)
+    {
+        if (!Attributes.TryGetValue(name, out var attribute)) return default;
+        return attribute.Value.Value switch
+        {
+            null => default,
+            T value => value,
+            JToken token => token.ToObject<T>(),
+            var value => (T)Convert.ChangeType(value, typeof(T))
+        };
+    }
+
+    public void UpdateValue(string name, object value)
+    {
+        if (!Attributes.ContainsKey(name)) Attributes.Add(name, new DataAttribute());
+        Attributes[name].Value.SetOriginalValue(value);
+    }
+
+    public bool HasAttribute(string name)
+    {
+        return Attributes.ContainsKey(name);
+    }
+
+    public DataAttribute AttributeOf(string name)
+    {
+        return Attributes.GetValueOrDefault(name);
+    }
+}
+
+[Serializable]
+public class DataAttribute
+{
+    public AttributeValue Value = new();
+}
+
+[Serializable]
+public class AttributeValue
+{
+    public object OriginalValue;
+    public List<ValueModifier> Modifiers = [];
+
+    public object Value => Modifiers.Aggregate(OriginalValue, (value, modifier) => modifier.ApplyTo(value));
+
+    public void SetOriginalValue(object value)
+    {
+        OriginalValue = value;
+    }
+}

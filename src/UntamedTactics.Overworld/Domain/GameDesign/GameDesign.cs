@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using UntamedTactics.Overworld.Domain.GameDesign.Battle;
+using UntamedTactics.Overworld.Domain.GameDesign.Camp;
+using UntamedTactics.Overworld.Domain.GameDesign.Loot;
+using UntamedTactics.Overworld.Domain.GameDesign.WorldSetup;
+
+namespace UntamedTactics.Overworld.Domain.GameDesign;
+
+[Serializable]
+public class GameDesign
+{
+    public List<Hero> Heroes = [];
+    public List<AbilityData> NeutralAbilities = [];
+
+    public List<Gem> Gems = [];
+    public List<Rune> Runes = [];
+    public List<Item> Items = [];
+    public List<Tome> Tomes = [];
+    public List<Artefact> Artefacts = [];
+
+    public List<BattleEncounter> BattleEncounters = [];
+    public List<EventEncounter> EventEncounters = [];
+    public List<TravellerEncounter> TravellerEncounters = [];
+
+    public List<Region.Region> Regions = [];
+    public List<Building> Buildings = [];
+    public List<Upgrade> Upgrades = [];
+
+    public Campaign Campaign;
+    public Adventure Adventure;
+    public List<string> LockedContent = [];
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace UntamedTactics.Overworld.Domain.Sound;
+
+[Serializable]
+public class VoiceOver
+{
+}
