@@ -23,7 +23,7 @@ namespace UntamedTactics.Overworld
         public List<string> UnlockedHeroes => design.Heroes.Select(h => h.Name).Where(UnlockedContent.Contains).ToList();
         public List<LootItem> UnlockedCraftingRecipes => LootItemPool.Where(i => UnlockedContent.Contains(i.Name)).ToList();
 
-        private bool IsAvailable(DataObject data) => !design.LockedContent.Contains(data.Name) || UnlockedContent.Contains(data.Name);
+        private bool IsAvailable(DataObject data) => design.IsAvailable(data, UnlockedContent);
         private List<T> Available<T>(IEnumerable<T> data) where T : DataObject => data.Where(IsAvailable).ToList();
         private List<string> Locked(IEnumerable<DataObject> data) => data.Where(d => !IsAvailable(d)).Select(d => d.Name).ToList();
 

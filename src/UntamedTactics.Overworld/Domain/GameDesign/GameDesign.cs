@@ -30,4 +30,9 @@ public class GameDesign
     public Campaign Campaign;
     public Adventure Adventure;
     public List<string> LockedContent = [];
+
+    public bool IsAvailable(DataObject data, List<string> unlockedContent)
+    {
+        return !LockedContent.Contains(data.Name) || unlockedContent.Contains(data.Name);
+    }
 }

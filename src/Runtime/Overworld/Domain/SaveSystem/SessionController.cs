@@ -68,7 +68,7 @@ public class SessionController : ISessionController
 
         session.World = new World { Regions = regions.Select(r => gameDataController.GetDefaultObject(r) as Region).ToList() };
         session.Party.Heroes = design.Heroes
-            .Where(h => !design.LockedContent.Contains(h.Name) || Account.Progression.UnlockedContent.Contains(h.Name))
+            .Where(h => design.IsAvailable(h, Account.Progression.UnlockedContent))
             .Select(gameDataController.Copy).ToList();
         session.Party.Heroes.ForEach(h => h.ApplyKit(h.Kits.First()));
 
