@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Nest.Core.Domain.Data;
-using Newtonsoft.Json.Linq;
 using UntamedTactics.Overworld.Domain.GameDesign.Battle;
 using UntamedTactics.Overworld.Domain.GameDesign.Loot;
 using UntamedTactics.Overworld.Domain.GameDesign.Quests;
@@ -203,22 +201,6 @@ public class DomainTests
         Assert.NotEqual(ability.Id, clone.Id);
         Assert.Equal(["Ranged", "Damage", "Area"], clone.ValueOf<List<string>>("Tags"));
         Assert.Equal("GemOfReach", ability.Gem);
-    }
-
-    [Fact]
-    public void AttributesKeepModifiersOnANewBase_AndConvertLoadedValues()
-    {
-        var hero = new Hero();
-        hero.UpdateValue("Attack", 10L);
-        hero.UpdateValue("Tags", new JArray("Ranged"));
-        hero.AddModifiers([new ValueModifier { AttributeName = "Attack", ChangeType = ChangeType.Add, IntValue = 2 }]);
-        Assert.Equal(12, hero.ValueOf<int>("Attack"));
-
-        hero.AttributeOf("Attack").Value.SetOriginalValue(15);
-        Assert.Equal(17, hero.ValueOf<int>("Attack"));
-        Assert.Equal(["Ranged"], hero.ValueOf<List<string>>("Tags"));
-        Assert.Equal(0, hero.ValueOf<int>("Missing"));
-        Assert.False(hero.HasAttribute("Missing"));
     }
 
     [Fact]

@@ -243,6 +243,8 @@ public class OverworldTests : IDisposable
         var health = Lynn.ValueOf<int>("MaxHealth");
         api.LootTome(1, Design<Tome>("TomeOfVigor"));
         Assert.Equal(health + 5, Lynn.ValueOf<int>("MaxHealth"));
+        var gains = api.LevelUpHeroSequence(1);
+        Assert.Equal(health + 5 + gains["MaxHealth"], Lynn.ValueOf<int>("MaxHealth"));
     }
 
     [Fact]

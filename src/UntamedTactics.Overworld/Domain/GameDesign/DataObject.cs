@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using Nest.Core.Domain.Data;
 using Newtonsoft.Json.Linq;
 
 namespace UntamedTactics.Overworld.Domain.GameDesign;
@@ -55,9 +53,8 @@ public class DataAttribute
 public class AttributeValue
 {
     public object OriginalValue;
-    public List<ValueModifier> Modifiers = [];
 
-    public object Value => Modifiers.Aggregate(OriginalValue, (value, modifier) => modifier.ApplyTo(value));
+    public object Value => OriginalValue;
 
     public void SetOriginalValue(object value)
     {

@@ -17,6 +17,6 @@ public class Unit : DataObject
 
     public void AddModifiers(List<ValueModifier> modifiers)
     {
-        modifiers.ForEach(m => AttributeOf(m.AttributeName).Value.Modifiers.Add(m));
+        modifiers.ForEach(m => UpdateValue(m.AttributeName, m.ApplyTo(ValueOf<object>(m.AttributeName))));
     }
 }
