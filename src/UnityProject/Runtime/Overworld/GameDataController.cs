@@ -44,6 +44,7 @@ namespace UntamedTactics.Overworld
             GameDesign.Heroes, GameDesign.NeutralAbilities, GameDesign.Gems, GameDesign.Runes, GameDesign.Items,
             GameDesign.Tomes, GameDesign.Artefacts, GameDesign.BattleEncounters, GameDesign.EventEncounters,
             GameDesign.TravellerEncounters, GameDesign.Regions, GameDesign.Buildings, GameDesign.Upgrades,
+            GameDesign.Effects, GameDesign.Obstacles, GameDesign.Minions,
             GameDesign.Campaign.Chapters.SelectMany(c => c.Quests)
         }.SelectMany(o => o);
 

@@ -27,6 +27,10 @@ public class GameDesign
     public List<Building> Buildings = [];
     public List<Upgrade> Upgrades = [];
 
+    public List<CompositeEffectData> Effects = [];
+    public List<Obstacle> Obstacles = [];
+    public List<Minion> Minions = [];
+
     public Campaign Campaign;
     public Adventure Adventure;
     public List<string> LockedContent = [];
