@@ -28,5 +28,10 @@ namespace Nest.Core.Domain.Data
         {
             return ChangeType == ChangeType.Set ? Value : Convert.ToInt32(value ?? 0) + IntValue;
         }
+
+        public override string ToString()
+        {
+            return $"{AttributeName} {ChangeType} {(ChangeType == ChangeType.Set ? Value : IntValue)}";
+        }
     }
 }

@@ -49,6 +49,11 @@ public class ContentTests
         Assert.Null(Data.GetDefaultQuest("VineAmbush"));
         Assert.Null(Data.GetDefaultObjectEncounter("GemOfReach"));
         Assert.Null(Data.GetDefaultUnit("Nobody"));
+        Assert.Contains("Defense Add 2", Assert.IsType<CompositeEffectData>(Data.GetDefaultBuff("Hardy")).ToString());
+        Assert.IsType<Obstacle>(Data.GetDefaultObstacle("Boulder"));
+        Assert.IsType<Minion>(Data.GetDefaultUnit("BogLurker"));
+        Assert.Null(Data.GetDefaultBuff("Boulder"));
+        Assert.Null(Data.GetDefaultObstacle("BogLurker"));
         Assert.True(Data.HasData("Murkfall"));
         Assert.False(Data.HasData("Nobody"));
     }
