@@ -141,6 +141,17 @@ public class OverworldTests : IDisposable
     }
 
     [Fact]
+    public void RegionFillsAPointWhoseTypeIsLockedWithAnotherOfItsEncounters()
+    {
+        api.dataController.GameDesign.LockedContent.Add("LostPilgrim");
+        api.sessionController.StartNewSession(-1);
+        WalkRegion("Murkfall");
+        var choke = api.Regions.First(r => r.Name == "Murkfall").Choke.Encounter;
+        Assert.NotEqual("LostPilgrim", choke.Name);
+        Assert.False(choke.IsBossFight);
+    }
+
+    [Fact]
     public void CampRefreshesVendorsGivesTributeAndSellsForGold()
     {
         api.EnableUpgrade(new Upgrade { Effect = Upgrade.UpgradeEffect.MerchantVendorEpicRarity });

@@ -54,9 +54,10 @@ public class WorldBuilder : IWorldBuilder
             return;
         }
 
-        var encounter = contentController.EncounterPool
-            .Where(e => e.Type == re.EncounterType && e.AvailableInRegion(region.Name) && !e.IsBossFight)
-            .Randomize().First();
+        var available = contentController.EncounterPool
+            .Where(e => e.AvailableInRegion(region.Name) && !e.IsBossFight)
+            .Randomize().ToList();
+        var encounter = available.FirstOrDefault(e => e.Type == re.EncounterType) ?? available.First();
         re.Encounter = gameDataController.GetDefaultObjectEncounter(encounter.Name) as Encounter;
     }
 
