@@ -110,7 +110,8 @@ public class ContentTests
         Assert.Empty(loot.GenerateTributeChest());
 
         progression.TributeChestGoldLoot = true;
-        Assert.InRange(Assert.IsType<GoldLoot>(Assert.Single(loot.GenerateTributeChest())).Amount, 1, 5);
+        for (var i = 0; i < 10; i++)
+            Assert.InRange(Assert.IsType<GoldLoot>(Assert.Single(loot.GenerateTributeChest())).Amount, 5, 9);
 
         progression.TributeChestAllLoot = true;
         progression.TributeChestMinRarity = Rarity.Epic;

@@ -114,7 +114,8 @@ public class DomainTests
         var layout = new BattleLayout();
         layout.SetSpawn(new Position { X = 1, Y = 1 }, SpawnType.Hero, "Lynn");
         layout.SetSpawn(new Position { X = 2, Y = 1 }, SpawnType.Unit, "Wolf");
-        layout.SetSpawn(new Position { X = 2, Y = 1 }, SpawnType.Unit, "Bear");
+        layout.SetSpawn(new SpawnData { Position = new Position { X = 2, Y = 1 }, SpawnType = SpawnType.Unit, Spawn = "Bear", SpawnDisplayName = "Old Bear", SpawnDelay = 2, ThreatRange = 4, isPlayerFriendly = true });
+        layout.targetInteractableIds.Add("Lever");
         Assert.Equal("Bear", layout.GetSpawn(new Position { X = 2, Y = 1 }).Spawn);
         Assert.Equal(2, layout.Spawns.Count);
 
@@ -122,6 +123,9 @@ public class DomainTests
         layout.ClearSpawn(new Position { X = 1, Y = 1 });
         Assert.Null(layout.GetSpawn(new Position { X = 1, Y = 1 }));
         Assert.Equal(2, clone.Spawns.Count);
+        var bear = clone.GetSpawn(new Position { X = 2, Y = 1 });
+        Assert.Equal(("Old Bear", 2, 4, true), (bear.SpawnDisplayName, bear.SpawnDelay, bear.ThreatRange, bear.isPlayerFriendly));
+        Assert.Equal(["Lever"], clone.targetInteractableIds);
 
         var map = new BattleMap
         {
@@ -138,7 +142,9 @@ public class DomainTests
         for (var i = 0; i < 20; i++)
         {
             Assert.InRange(new Item { Rarity = Rarity.Normal }.BuyPrice.Amount, 20, 31);
-            Assert.InRange(new Rune { Rarity = Rarity.Epic }.BuyPrice.Amount, 62, 93);
+            var rune = new Rune { Rarity = Rarity.Epic };
+            Assert.InRange(rune.BuyPrice.Amount, 62, 93);
+            Assert.Equal(rune.BuyPrice.Amount, rune.BuyPrice.Amount);
             Assert.InRange(new Tome { Rarity = Rarity.Rare }.BuyPrice.Amount, 38, 58);
         }
         Assert.Throws<ArgumentOutOfRangeException>(() => new Gem { Rarity = Rarity.Legendary }.BuyPrice);
@@ -185,7 +191,7 @@ public class DomainTests
     }
 
     [Fact]
-    public void AbilityKeepsItsGemAndTags_AndItsCloneIsApart()
+    public void AbilityKeepsItsGemAndTags_AndClonesAreApart()
     {
         var ability = new AbilityData { Id = 1, Name = "Shoot" };
         ability.UpdateValue("Tags", new List<string> { "Ranged" });
@@ -201,6 +207,14 @@ public class DomainTests
         Assert.NotEqual(ability.Id, clone.Id);
         Assert.Equal(["Ranged", "Damage", "Area"], clone.ValueOf<List<string>>("Tags"));
         Assert.Equal("GemOfReach", ability.Gem);
+
+        var hero = new Hero();
+        hero.UpdateValue("Attack", 10);
+        ((Hero)hero.Clone).UpdateValue("Attack", 12);
+        var effect = new CompositeEffectData();
+        effect.UpdateValue("Stacks", 1);
+        effect.Clone.UpdateValue("Stacks", 3);
+        Assert.Equal((10, 1), (hero.ValueOf<int>("Attack"), effect.ValueOf<int>("Stacks")));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Nest.Core.Domain.Data;
 using UntamedTactics.Overworld.Domain;
 using UntamedTactics.Overworld.Domain.Enums;
@@ -29,6 +30,25 @@ public class OverworldTests : IDisposable
 
     private OverworldAPI Start() => OverworldBootstrapper.Start(ContentTests.DesignPath, saveFolder);
 
+    // The engine's main thread runs what is posted to it only between frames, so it never runs what a start waiting on it posts.
+    private class EngineMainThread : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback callback, object state) { }
+    }
+
+    private OverworldAPI StartOnEngineMainThread()
+    {
+        OverworldAPI started = null;
+        var thread = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new EngineMainThread());
+            started = Start();
+        }) { IsBackground = true };
+        thread.Start();
+        Assert.True(thread.Join(TimeSpan.FromSeconds(20)), "The start waits on the engine's main thread.");
+        return started;
+    }
+
     private Hero Lynn => api.Heroes.First(h => h.Name == "Lynn");
 
     private T Design<T>(string name) where T : DataObject => (T)api.dataController.GetDefaultObject(name);
@@ -47,7 +67,7 @@ public class OverworldTests : IDisposable
             }
             Assert.Same(point.Encounter, api.CurrentEncounter);
             api.CompleteCurrentEncounter();
-            if (api.CurrentRegionEncounter != null) api.CompleteCurrentRegionEncounter();
+            api.CompleteCurrentRegionEncounter();
             previous = point;
         }
     }
@@ -65,7 +85,7 @@ public class OverworldTests : IDisposable
         api.sessionController.SaveAccount();
         api.sessionController.SaveSession();
 
-        var resumed = Start();
+        var resumed = StartOnEngineMainThread();
         Assert.Equal((api.GetGold(), "Murkfall"), (resumed.GetGold(), resumed.CurrentRegion.Name));
         Assert.Equal(api.CurrentRegionEncounter.Encounter.Name, resumed.sessionController.CurrentEncounter.Name);
         Assert.True(resumed.Campaign.IsChoiceUnlocked("Ridge", "1"));
@@ -87,6 +107,7 @@ public class OverworldTests : IDisposable
         Assert.Empty(api.GetQuestChainInRegion("Murkfall"));
 
         WalkRegion("StranglevineRidge");
+        Assert.Equal("MerchantsFavour", api.CurrentEncounter.Name);
         Assert.True(api.Campaign.Chapters[0].Quests[0].IsComplete);
         Assert.True(api.GetRegionByName("Stranglevine Ridge").IsComplete);
         Assert.True(api.Campaign.IsChoiceUnlocked("RidgeChoice", "0"));
@@ -121,6 +142,8 @@ public class OverworldTests : IDisposable
         api.sessionController.StartNewSession(-1);
         Assert.False(api.ActiveSession.IsCampaign);
         Assert.Equal(PartyLocation.Camp, api.ActiveParty.Location);
+        Assert.Equal("VineAmbush", api.CurrentEncounter.Name);
+        Assert.Equal("VineAmbush", api.GetQuest("C1_ClearTheRidge").EncounterName);
 
         WalkRegion("Murkfall");
         Assert.Equal(("BogLurkers", true), (api.ActiveStory.PGQuest.EncounterName, api.ActiveStory.PGQuest.IsComplete));

@@ -99,7 +99,7 @@ namespace UntamedTactics.Overworld.Domain {
             get {
                 if (CanFightBoss()) return ActiveSession.World.LastBossEncounter;
                 var quest = ActiveQuest;
-                if (ActiveParty.Location != PartyLocation.Camp && CurrentRegionEncounter.Encounter != null &&
+                if (ActiveParty.Location != PartyLocation.Camp && CurrentRegionEncounter?.Encounter != null &&
                     !CurrentRegionEncounter.Encounter.IsComplete)
                     return CurrentRegionEncounter?.Encounter;
                 if (quest != null &&
@@ -120,7 +120,7 @@ namespace UntamedTactics.Overworld.Domain {
 
                 if (Camp.Encounter != null) return Camp.Encounter;
 
-                var e = dataController.GetDefaultObjectEncounter(quest.EncounterName);
+                var e = quest == null ? null : dataController.GetDefaultObjectEncounter(quest.EncounterName);
                 if (e == null) {
                     e = dataController.GetDefaultObjectEncounter(Campaign.ActiveChapter.Quests[0].EncounterName);
                     return e as Encounter;
@@ -203,8 +203,8 @@ namespace UntamedTactics.Overworld.Domain {
                         if (desc[i] == '[') {
                             s = "";
                         }
-
-                        s += desc[i];
+                        else
+                            s += desc[i];
                         i++;
                     }
                 }
@@ -841,9 +841,9 @@ namespace UntamedTactics.Overworld.Domain {
         }
 
         public void CompleteCurrentRegionEncounter(bool checkForBoss = true) {
-            CurrentRegionEncounter.IsRewarded = true;
+            CurrentRegionEncounter?.IsRewarded = true;
 
-            if (CurrentRegionEncounter.Location == "End") {
+            if (CurrentRegionEncounter?.Location == "End") {
                 ActiveParty.RegionLocation = "";
                 ActiveParty.CurrentRegionName = "";
                 Camp.CanVisit = true;
@@ -908,10 +908,11 @@ namespace UntamedTactics.Overworld.Domain {
                                     currentChapter.ChapterNumber;
                                 if (!currentChapter.IsComplete) currentChapter.CompleteChapter();
                                 var s = sessionController.CurrentSession.Story.Campaign.ActiveChapter;
-                                if (s != null && !s.IsComplete && currentChapter.Name == s.Name)
+                                if (s != null && !s.IsComplete && currentChapter.Name == s.Name) {
                                     sessionController.Account.Progression.CampaignChaptersUnlocked =
                                         sessionController.CurrentSession.Story.Campaign.ActiveChapter.ChapterNumber;
-                                sessionController.CurrentSession.Story.Campaign.ActiveChapter.CompleteChapter();
+                                    sessionController.CurrentSession.Story.Campaign.ActiveChapter.CompleteChapter();
+                                }
                             }
                         }
                     }
@@ -1025,7 +1026,7 @@ namespace UntamedTactics.Overworld.Domain {
         #region Campaign
 
         public Quest GetQuest(string id) {
-            if (ActiveQuest.Name == id) return ActiveQuest;
+            if (ActiveQuest?.Name == id) return ActiveQuest;
             return dataController.GetDefaultQuest(id);
         }
 
@@ -1098,11 +1099,11 @@ namespace UntamedTactics.Overworld.Domain {
         public void VisitMap() {
             ActiveParty.Location = PartyLocation.Map;
             ActiveParty.HasLootedTribute = false;
-            sessionController.SaveSession();
             Camp.CanVisit = false;
             if (CanFightBoss()) {
                 GenerateBossEncounter();
             }
+            sessionController.SaveSession();
         }
 
         public void VisitBattle() {

@@ -1,12 +1,31 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UntamedTactics.Overworld.Domain.SaveState;
 
 namespace UntamedTactics.Overworld
 {
     public class DataController : IDataController
     {
+        // The design's settings; a save names only the game's [Serializable] types and generic collections of them and of plain values.
+        private static readonly JsonSerializerSettings SaveSettings = new(GameDataController.JsonSettings) { SerializationBinder = new SaveTypesBinder() };
+
+        private class SaveTypesBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                return IsSaveType(type) ? type : throw new JsonSerializationException($"A save names the type {typeName}, which it does not hold.");
+            }
+
+            private static bool IsSaveType(Type type) => type.IsGenericType
+                ? type.Namespace == "System.Collections.Generic" && type.GetGenericArguments().All(IsSaveType)
+                : type.IsPrimitive || type == typeof(string) || type.Assembly == typeof(Account).Assembly && type.IsDefined(typeof(SerializableAttribute), false);
+        }
+
         private readonly string saveFolder;
 
         public DataController(string saveFolder)
@@ -28,13 +47,13 @@ namespace UntamedTactics.Overworld
 
         private static async Task<T> Load<T>(string path)
         {
-            return JsonConvert.DeserializeObject<T>(await File.ReadAllTextAsync(path), GameDataController.JsonSettings);
+            return JsonConvert.DeserializeObject<T>(await File.ReadAllTextAsync(path).ConfigureAwait(false), SaveSettings);
         }
 
         private async Task<bool> Save(string path, object data)
         {
             Directory.CreateDirectory(saveFolder);
-            await File.WriteAllTextAsync(path, JsonConvert.SerializeObject(data, Formatting.Indented, GameDataController.JsonSettings));
+            await File.WriteAllTextAsync(path, JsonConvert.SerializeObject(data, Formatting.Indented, SaveSettings)).ConfigureAwait(false);
             return true;
         }
 

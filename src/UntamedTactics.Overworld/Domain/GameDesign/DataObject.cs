@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace UntamedTactics.Overworld.Domain.GameDesign;
@@ -12,7 +13,19 @@ public class DataObject
     public string DisplayName;
     public Dictionary<string, DataAttribute> Attributes = new();
 
-    public virtual DataObject Clone => (DataObject)MemberwiseClone();
+    public virtual DataObject Clone
+    {
+        get
+        {
+            var clone = (DataObject)MemberwiseClone();
+            clone.Attributes = AttributesCopy;
+            return clone;
+        }
+    }
+
+    // A clone's own attributes, so that what changes on the clone leaves the original as it was.
+    protected Dictionary<string, DataAttribute> AttributesCopy =>
+        Attributes.ToDictionary(a => a.Key, a => new DataAttribute { Value = { OriginalValue = a.Value.Value.OriginalValue } });
 
     public T ValueOf<T>(string name)
     {

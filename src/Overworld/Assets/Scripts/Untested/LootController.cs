@@ -230,7 +230,7 @@ namespace UntamedTactics.Overworld
             goldLoot.DisplayName = "Gold";
 
             
-            if(goldRarity == Rarity.Epic)
+            if(goldRarity >= Rarity.Epic)
                 goldLoot.Amount = RNG.Range(GoldLootMinEpic, GoldLootMaxEpic);
                 else if(goldRarity == Rarity.Rare)
                 goldLoot.Amount = RNG.Range(GoldLootMinRare, GoldLootMaxRare);

@@ -15,7 +15,8 @@ public class LootItem : DataObject
         return $"{Rarity} {DisplayName}";
     }
 
-    public Cost BuyPrice => EvaluateItemPrice();
+    [NonSerialized] private Cost? buyPrice;
+    public Cost BuyPrice => buyPrice ??= EvaluateItemPrice();
 
     public Cost EvaluateItemPrice()
     {

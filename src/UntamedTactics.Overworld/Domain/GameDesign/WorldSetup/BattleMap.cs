@@ -53,7 +53,7 @@ public class BattleMap : DataObject
 
         public BattleLayout Clone => new()
         {
-            Name = Name, Spawns = Spawns.Select(s => new SpawnData { Position = new Position { X = s.Position.X, Y = s.Position.Y }, Spawn = s.Spawn, SpawnType = s.SpawnType }).ToList(), TargetEnemy = TargetEnemy, EscapeTiles = EscapeTiles.ToList(), SupportedWinConditions = SupportedWinConditions.ToList(), SurvivalRoundTarget = SurvivalRoundTarget, TargetInteractable = TargetInteractable, TargetNPC = TargetNPC
+            Name = Name, Spawns = Spawns.Select(s => new SpawnData { Position = new Position { X = s.Position.X, Y = s.Position.Y }, Spawn = s.Spawn, SpawnDisplayName = s.SpawnDisplayName, SpawnType = s.SpawnType, SpawnDelay = s.SpawnDelay, ThreatRange = s.ThreatRange, isPlayerFriendly = s.isPlayerFriendly }).ToList(), targetInteractableIds = targetInteractableIds.ToList(), TargetEnemy = TargetEnemy, EscapeTiles = EscapeTiles.ToList(), SupportedWinConditions = SupportedWinConditions.ToList(), SurvivalRoundTarget = SurvivalRoundTarget, TargetInteractable = TargetInteractable, TargetNPC = TargetNPC
         };
 
         public void SetSpawn(Position position, SpawnType spawnType, string spawn)

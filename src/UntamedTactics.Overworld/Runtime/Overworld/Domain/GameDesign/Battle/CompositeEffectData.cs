@@ -199,7 +199,7 @@ public class CompositeEffectData : DataObject
                 Id = RNG.NextId,
                 DisplayName = DisplayName,
                 Trigger = Trigger,
-                Attributes = Attributes
+                Attributes = AttributesCopy
             };
         }
     }
