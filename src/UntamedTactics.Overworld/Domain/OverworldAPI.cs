@@ -179,8 +179,8 @@ namespace UntamedTactics.Overworld.Domain {
         public string ReplacePGText(string dialogue) {
             var desc = dialogue;
             if (string.IsNullOrEmpty(desc)) return desc;
-            var l = ConstructReplacements(desc);
-            l.ForEach(k => {
+            var replacements = ConstructReplacements(desc);
+            replacements.ForEach(k => {
                 var clean = k.Replace("[", "").Replace("]", "");
                 var v = GetPGValue(clean);
                 desc = desc.Replace(k, v);
@@ -189,14 +189,14 @@ namespace UntamedTactics.Overworld.Domain {
         }
 
         private static List<string> ConstructReplacements(string desc) {
-            var l = new List<string>();
+            var replacements = new List<string>();
             for (var i = 0; i < desc.Length; i++) {
                 if (desc[i] == '[') {
                     var s = "";
                     i++;
                     while (i < desc.Length) {
                         if (desc[i] == ']') {
-                            l.Add("[" + s + "]");
+                            replacements.Add("[" + s + "]");
                             break;
                         }
 
@@ -210,7 +210,7 @@ namespace UntamedTactics.Overworld.Domain {
                 }
             }
 
-            return l;
+            return replacements;
         }
 
         public void IncreaseScaling(int scaling) {
@@ -273,18 +273,18 @@ namespace UntamedTactics.Overworld.Domain {
 
         public List<AbilityData> GetHeroAbilityChoices(int heroId, int count = 3) {
             var hero = sessionController.CurrentSession.Party.Heroes.First(h => h.Id == heroId);
-            var specificAbilityChoices = contentController.NeutralAbilityPool.Distinct()
+            var neutralAbilityChoices = contentController.NeutralAbilityPool.Distinct()
                 .Where(a => hero.Abilities.All(ab => ab.Name != a.Name)).Randomize().ToList();
             var classAbilityChoices = hero.Classes.SelectMany(c => c.AbilityPool)
                 .Where(a => hero.Abilities.All(ab => ab.Name != a.Name)).Distinct().Randomize().ToList();
             var resultChoices = new List<AbilityData>();
             while (resultChoices.Count < count) {
-                if (!specificAbilityChoices.Any() && !classAbilityChoices.Any()) break;
+                if (!neutralAbilityChoices.Any() && !classAbilityChoices.Any()) break;
                 var neutralAbility = RNG.Range(0, 100) < 30;
                 AbilityData newAbility = null;
-                if (neutralAbility && specificAbilityChoices.Any()) {
-                    newAbility = specificAbilityChoices.First();
-                    specificAbilityChoices.RemoveAt(0);
+                if (neutralAbility && neutralAbilityChoices.Any()) {
+                    newAbility = neutralAbilityChoices.First();
+                    neutralAbilityChoices.RemoveAt(0);
                 }
                 else if (classAbilityChoices.Any()) {
                     newAbility = classAbilityChoices.First();

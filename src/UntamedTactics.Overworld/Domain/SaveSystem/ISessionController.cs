@@ -7,7 +7,7 @@ public interface ISessionController
     Session CurrentSession { get; }
     Encounter CurrentEncounter { get; }
 
-    Session StartNewSession(int x);
+    Session StartNewSession(int startingChapter);
     void CompleteCurrentEncounter();
     void SaveAccount();
     void SaveSession();

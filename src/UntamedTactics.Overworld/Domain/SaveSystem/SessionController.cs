@@ -39,12 +39,12 @@ public class SessionController : ISessionController
         }
     }
 
-    public Session StartNewSession(int x)
+    public Session StartNewSession(int startingChapter)
     {
         var design = gameDataController.GameDesign;
         var session = new Session
         {
-            IsCampaign = x >= 0,
+            IsCampaign = startingChapter >= 0,
             Setup = new SessionSetup(),
             Story = new Story { Campaign = Account.Campaign },
             Camp = new Camp { Buildings = gameDataController.Copy(design.Buildings), CanVisit = true },
@@ -54,7 +54,7 @@ public class SessionController : ISessionController
         List<string> regions;
         if (session.IsCampaign)
         {
-            Account.Campaign.SetStartingChapterTo(x);
+            Account.Campaign.SetStartingChapterTo(startingChapter);
             var chapter = Account.Campaign.ActiveChapter;
             regions = chapter.AvailableRegions;
             session.Setup.RegionsRequired = chapter.RegionsRequired;
