@@ -109,7 +109,7 @@ namespace UntamedTactics.Overworld
                 new Tuple<EncounterReward.EncounterRewardType, int>(EncounterReward.EncounterRewardType.Item, 15),
                 new Tuple<EncounterReward.EncounterRewardType, int>(EncounterReward.EncounterRewardType.Rune, 15),
                 new Tuple<EncounterReward.EncounterRewardType, int>(EncounterReward.EncounterRewardType.Gem, 15)
-            }.ToList();
+            };
             if (!Progression.UnlockedAllWisdomUpgrades)
             {
                 rewardProbablities.Add(new Tuple<EncounterReward.EncounterRewardType, int>(EncounterReward.EncounterRewardType.Artefacts, 15));
@@ -284,7 +284,7 @@ namespace UntamedTactics.Overworld
                         reward.RewardAmount = GoldRewardEpic;
                     break;
                 case EncounterReward.EncounterRewardType.Artefacts:
-                    reward.RewardAmount = reward.RewardAmount = RNG.Range(ArtefactRewardMin, ArtefactRewardMax);;
+                    reward.RewardAmount = RNG.Range(ArtefactRewardMin, ArtefactRewardMax);
                     break;
                 case EncounterReward.EncounterRewardType.Upgrades:
                     reward.RewardAmount = RNG.Range(1, 3);
@@ -337,8 +337,7 @@ namespace UntamedTactics.Overworld
             EncounterReward encounterReward = new EncounterReward();
             if((setReward != EncounterReward.EncounterRewardType.None) && !(Progression.UnlockedAllWisdomUpgrades && setReward == EncounterReward.EncounterRewardType.Artefacts))
             {
-                var reward = GetEncounterReward(setReward, rarity);
-                return reward;
+                return GetEncounterReward(setReward, rarity);
             }
 
             List<Tuple<EncounterReward.EncounterRewardType, int>> rewardProbablities = new List<Tuple<EncounterReward.EncounterRewardType, int>>

@@ -72,18 +72,16 @@ namespace UntamedTactics.Overworld.Domain {
         public Region QuestRegion {
             get {
                 if (ActiveQuest == null) return null;
-                var region = Regions.FirstOrDefault(r => r.Name == ActiveQuest.RegionName);
-                return region != null ? region : null;
+                return Regions.FirstOrDefault(r => r.Name == ActiveQuest.RegionName);
             }
         }
 
         public RegionEncounter QuestRegionEncounter {
             get {
                 if (QuestRegion == null) return null;
-                var re = QuestRegion?.RegionEncounters?.FirstOrDefault(e => {
+                return QuestRegion?.RegionEncounters?.FirstOrDefault(e => {
                     return e.Encounter?.Name == ActiveQuest.EncounterName;
                 });
-                return re;
             }
         }
 
@@ -163,8 +161,7 @@ namespace UntamedTactics.Overworld.Domain {
 
         public string GetPGValue(string key) {
             if (key == null) return "";
-            var v = "";
-            v = key switch {
+            var v = key switch {
                 "PC1" => ActiveParty?.Heroes[0].DisplayName ?? "",
                 "PC2" => ActiveParty?.Heroes[1].DisplayName ?? "",
                 "PC3" => ActiveParty?.Heroes[2].DisplayName ?? "",
@@ -347,7 +344,7 @@ namespace UntamedTactics.Overworld.Domain {
                 if (result < 1) continue;
                 if (gains.ContainsKey(name)) gains[name] += result;
                 else gains.Add(name, result);
-                hero.AttributeOf(name).Value.SetOriginalValue((int) (currentValue + result));
+                hero.AttributeOf(name).Value.SetOriginalValue(currentValue + result);
             }
 
             hero.Level += 1;
@@ -817,13 +814,11 @@ namespace UntamedTactics.Overworld.Domain {
             var quests = new List<Quest>();
             if (sessionController.CurrentSession.IsCampaign == false) return quests;
             if (Campaign.ActiveChapter == null || Campaign.ActiveQuest.RegionName != regionName) return quests;
-            var completedCount = 0;
             var chapter = Campaign.ActiveChapter;
             if (chapter == null) return quests;
             foreach (var q in chapter.Quests) {
                 if (q.IsComplete) continue;
                 if (q.RegionName == regionName && !q.IsLastBoss) {
-                    completedCount++;
                     quests.Add(q);
                 }
                 else {
@@ -1082,8 +1077,7 @@ namespace UntamedTactics.Overworld.Domain {
             var quest = ActiveQuest;
             if (quest != null) {
                 if (string.IsNullOrEmpty(quest.BuildingName) == false) {
-                    var enc= dataController.GetDefaultObject(quest.EncounterName) as Encounter;
-                    Camp.Encounter = enc;
+                    Camp.Encounter = dataController.GetDefaultObject(quest.EncounterName) as Encounter;
                 }
             }
 

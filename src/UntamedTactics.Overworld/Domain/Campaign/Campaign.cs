@@ -34,8 +34,7 @@ public class Campaign : DataObject
     public Chapter FirstIncompleteChapter
     {
         get {
-            var c = Chapters.FirstOrDefault(ch => !ch.IsComplete);
-            return c;
+            return Chapters.FirstOrDefault(ch => !ch.IsComplete);
         }
     }
 

@@ -31,7 +31,7 @@ public class LootItem : DataObject
                 price = 52;
                 break;
             
-            case Gem gem:
+            case Gem:
                 price = 26;
                 break;
 
@@ -39,7 +39,7 @@ public class LootItem : DataObject
                 price = 39;
                 break;
             
-            case Artefact artefact:
+            case Artefact:
                 price = 30;
                 break;
             default:

@@ -38,7 +38,7 @@ public class BattleMap : DataObject
     }
 
     [Serializable]
-    public class BattleLayout()
+    public class BattleLayout
     {
         public string Name;
         public List<string> targetInteractableIds = [];
