@@ -14,7 +14,7 @@ namespace UntamedTactics.Overworld
 {
     public class GameDataController : IGameDataController
     {
-        // Fields of [Serializable] classes, as Unity serializes them, with their initializers; subtypes keep their type.
+        // Fields of [Serializable] classes, with their initializers; subtypes keep their type.
         public static readonly JsonSerializerSettings JsonSettings = new()
         {
             ContractResolver = new FieldContractResolver { IgnoreSerializableAttribute = false },

@@ -61,7 +61,6 @@ namespace UntamedTactics.Overworld
                 .ToList();
         }
 
-        //FIRST GAMEPLAY LOOP...
         public Rarity RandomLootRarity()
         {
             int random = RNG.Range(0, 101);
@@ -260,7 +259,6 @@ namespace UntamedTactics.Overworld
             return loot;
         }
         
-        //END fist gameply loop
 
 
         private EncounterReward GetEncounterReward(EncounterReward.EncounterRewardType rewardType, Rarity rarity = Rarity.Normal)
