@@ -374,7 +374,7 @@ namespace UntamedTactics.Overworld
             if (encounterReward.RewardId == "" && encounterReward.RewardAmount == 0)
             {
                 encounterReward.Type = EncounterReward.EncounterRewardType.Exp;
-                encounterReward.RewardAmount = new List<int>{30, 40, 50}.Randomize().First();
+                encounterReward.RewardAmount = new List<int>{XP_Normal, XP_Rare, XP_Epic}.Randomize().First();
             }
 
             return encounterReward;
